@@ -50,11 +50,13 @@ internal class Module
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static tagPB_COMPONENT* PBComponentPB_COMPONENT(CPBComponent* pcp);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SpecialName]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static CPBContext* PBContext(CPBContext* pcx, ushort* szName, int blEnable, uint ulExclude, int pbo);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SpecialName]
 	[SuppressUnmanagedCodeSecurity]
@@ -84,18 +86,22 @@ internal class Module
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static void PBSetContextW(tagPB_CONTEXT* pcx, ushort* szName, int blEnable, uint ulExclude);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static tagPB_COMPONENT* PBSetDefaultComponent(tagPB_COMPONENT* pcp, int iOption);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static tagPB_CONTEXT* PBSetDefaultContext(tagPB_CONTEXT* pcx, int iOption);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static void* @new(uint dwBytes);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static void delete(void* pBlock);
@@ -108,10 +114,12 @@ internal class Module
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static void SetUnexcludeW(CPBComponent* pcp, ushort* szInclude);
 
+	[DllImport("pbnative", EntryPoint = "PBSetExcludeComponent")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static uint PBSetExclude(CPBComponent* pcp, uint ulExclude);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static int PBEnableComponent(CPBComponent* pcp, int blEnable);
@@ -120,35 +128,52 @@ internal class Module
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static void SetExcludeW(CPBContext* pcx, ushort* szExclude);
 
+	[DllImport("pbnative", EntryPoint = "PBSetExcludeContext")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static uint PBSetExclude(CPBContext* pcx, uint ulExclude);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static int PBEnableContext(CPBContext* pcx, int blEnable);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SpecialName]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static CPBLogger* PBLogger(CPBLogger* pbl, tagPB_COMPONENT* pcp, tagPB_CONTEXT* pcx, int blEnable, uint ulExclude);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static uint PBLoggerSetExclude(CPBLogger* pbl, uint ulExclude);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static int PBLoggerEnable(CPBLogger* pbl, int blEnable);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SpecialName]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static CPBScopeLogger* PBScopeLogger(CPBScopeLogger* pbsl, ushort* szFile, uint ulLine, uint ulMessageType, ushort* szScope, CPBLogger* pbl);
 
+	[DllImport("pbnative")]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe extern static void PKGDisposeScopeLogger(CPBScopeLogger* pbsl);
+
+	[DllImport("pbnative")]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static int __crt_dll_initialize();
+
+	[DllImport("pbnative")]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public extern static int __crt_dll_terminate();
 
 	/// <summary>
 	/// Always reports success so loading never fails; the real library setup is done through
@@ -657,9 +682,9 @@ namespace PrivaNo.PaulBunyan
 		///<summary>Initialize the location stack frame</summary>
 		public static StackFrame PBLoc()
 		{
-			// Passing true asks the runtime to capture file and line info, which is only present
-			// when debug symbols are available.
-			return new StackFrame(true);
+			// A skip count of 1 gives the caller's frame; true asks the runtime to capture file and
+			// line info, which is only present when debug symbols are available.
+			return new StackFrame(1, true);
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using System;
-
 // The native library's objects, laid out as stubs/pbnative.c keeps them. The wrapper reads a
 // component's name from byte 0 and its message key from byte 128.
 

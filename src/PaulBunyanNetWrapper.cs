@@ -194,7 +194,7 @@ internal class Module
 		PBClearComponent(pcp);
 		if ((flags & 1u) != 0u)
 		{
-			delete((void*)pcp);
+			delete(pcp);
 		}
 		return pcp;
 	}
@@ -208,7 +208,7 @@ internal class Module
 		PBClearContext(pcx);
 		if ((flags & 1u) != 0u)
 		{
-			delete((void*)pcx);
+			delete(pcx);
 		}
 		return pcx;
 	}
@@ -222,7 +222,7 @@ internal class Module
 		PKGDisposeScopeLogger(pbsl);
 		if ((flags & 1u) != 0u)
 		{
-			delete((void*)pbsl);
+			delete(pbsl);
 		}
 		return pbsl;
 	}

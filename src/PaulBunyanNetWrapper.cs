@@ -474,32 +474,14 @@ namespace PrivaNo.PaulBunyan
 		public unsafe bool Enable( 
 			bool blEnable )
 		{
-			int retVal;
 			// The native int result is collapsed to a bool, with any non-zero value meaning true.
-			if ( Module.PBEnableComponent(m_pbComponent, blEnable ? 1 : 0) == 0)
-			{
-				retVal = 0;
-			}
-			else
-			{
-				retVal = 1;
-			}
-			return retVal != 0;
+			return Module.PBEnableComponent(m_pbComponent, blEnable ? 1 : 0) != 0;
 		}
 
 		///<summary>Enable the Paul Bunyan Component</summary>
 		public unsafe bool Enable()
 		{
-			int retVal;
-			if ( Module.PBEnableComponent(m_pbComponent, 1) == 0)
-			{
-				retVal = 0;
-			}
-			else
-			{
-				retVal = 1;
-			}
-			return retVal != 0;
+			return Module.PBEnableComponent(m_pbComponent, 1) != 0;
 		}
 	}
 }
@@ -642,34 +624,14 @@ namespace PrivaNo.PaulBunyan
 		public unsafe bool Enable( 
 			bool blEnable )
 		{
-			int retVal;
 			// Any non-zero native result is reported as true.
-			if ( Module.PBEnableContext(m_pbContext, blEnable ? 1 : 0) == 0)
-			{
-				retVal = 0;
-			}
-			else
-			{
-				retVal = 1;
-			}
-			
-			return retVal != 0 ;
+			return Module.PBEnableContext(m_pbContext, blEnable ? 1 : 0) != 0;
 		}
 
 		///<summary>Enable the PBContext</summary>
 		public unsafe bool Enable()
 		{
-			int retVal;
-			if ( Module.PBEnableContext(m_pbContext, 1) == 0)
-			{
-				retVal = 0;
-			}
-			else
-			{
-				retVal = 1;
-			}
-			
-			return retVal != 0;
+			return Module.PBEnableContext(m_pbContext, 1) != 0;
 		}
 	}
 }
@@ -761,33 +723,13 @@ namespace PrivaNo.PaulBunyan
 		public unsafe bool Enable( 
 			bool blEnable )
 		{
-			int retVal;
-			if ( Module.PBLoggerEnable(m_pbLogger, blEnable ? 1 : 0) == 0)
-			{
-				retVal = 0;
-			}
-			else
-			{
-				retVal = 1;
-			}
-			
-			return retVal != 0;
+			return Module.PBLoggerEnable(m_pbLogger, blEnable ? 1 : 0) != 0;
 		}
 
 		///<summary>Enable the PBLogger</summary>
 		public unsafe bool Enable()
 		{
-			int retVal;
-			if ( Module.PBLoggerEnable(m_pbLogger, 1) == 0)
-			{
-				retVal = 0;
-			}
-			else
-			{
-				retVal = 1;
-			}
-			
-			return retVal != 0;
+			return Module.PBLoggerEnable(m_pbLogger, 1) != 0;
 		}
 	}
 }

@@ -303,7 +303,7 @@ namespace PrivaNo.PaulBunyan
 			}
 			// The exclude mask is copied as is, so the new component starts with the same
 			// filtering as the source.
-			uint ulExclude = (uint)pcp->ulExclude;
+			uint ulExclude = pcp->ulExclude;
 			init(name, key, blEnable != 0, ulExclude, pbOption);
 		}
 
@@ -322,7 +322,7 @@ namespace PrivaNo.PaulBunyan
 			{
 				blEnable = 1;
 			}
-			uint ulExclude = (uint)pcp->ulExclude;
+			uint ulExclude = pcp->ulExclude;
 			init(name, key, blEnable != 0, ulExclude, PBOption.ModuleDefault);
 		}
 
@@ -348,7 +348,7 @@ namespace PrivaNo.PaulBunyan
 			{
 				blEnable = 1;
 			}
-			uint ulExclude = (uint)pcp.m_pbComponent->ulExclude;
+			uint ulExclude = pcp.m_pbComponent->ulExclude;
 			init(name, key, blEnable != 0, ulExclude, pbOption);
 		}
 
@@ -367,7 +367,7 @@ namespace PrivaNo.PaulBunyan
 			{
 				blEnable = 1;
 			}
-			uint ulExclude = (uint)pcp.m_pbComponent->ulExclude;
+			uint ulExclude = pcp.m_pbComponent->ulExclude;
 			init(name, key, blEnable != 0, ulExclude, PBOption.ModuleDefault);
 		}
 
@@ -508,7 +508,7 @@ namespace PrivaNo.PaulBunyan
 			{
 				blEnable = 1;
 			}
-			uint ulExclude = (uint)pcx.m_pbContext->ulExclude;
+			uint ulExclude = pcx.m_pbContext->ulExclude;
 			init(name, blEnable != 0, ulExclude, pbOption);
 		}
 
@@ -525,7 +525,7 @@ namespace PrivaNo.PaulBunyan
 			{
 				blEnable = 1;
 			}
-			uint ulExclude = (uint)pcx.m_pbContext->ulExclude;
+			uint ulExclude = pcx.m_pbContext->ulExclude;
 			init(name, blEnable != 0, ulExclude, PBOption.ModuleDefault);
 		}
 

@@ -1,5 +1,4 @@
-// The native library's objects, laid out as stubs/pbnative.c keeps them. The wrapper reads a
-// component's name from byte 0 and its message key from byte 128.
+// The native library's objects, laid out as stubs/pbnative.c keeps them.
 
 ///<summary>A native component: name, message key, enable flag and exclude mask</summary>
 public unsafe struct tagPB_COMPONENT

@@ -283,13 +283,10 @@ namespace PrivaNo.PaulBunyan
 			tagPB_COMPONENT* pcp,
 			PBOption pbOption)
 		{
-			// The name is read as a null-terminated UTF-16 string from the start of the native
-			// struct, so the struct must begin with the name buffer.
-			string name = new string((char*)pcp);
-			// The message key is read as a second null-terminated UTF-16 string starting 128 bytes
-			// into the native struct, right after the name buffer; changing the native layout
-			// would break this offset.
-			string key = new string((char*)((byte*)pcp + 128));
+			// The name and the message key are read as null-terminated UTF-16 strings from the
+			// native struct's two buffers.
+			string name = new string(pcp->szName);
+			string key = new string(pcp->szMessageKey);
 			int blEnable;
 			// The native flag may hold any non-zero value; it is normalized to 0 or 1 before being
 			// turned into a bool.
@@ -311,8 +308,8 @@ namespace PrivaNo.PaulBunyan
 		public unsafe PBComponent(
 			tagPB_COMPONENT* pcp)
 		{
-			string name = new string((char*)pcp);
-			string key = new string((char*)((byte*)pcp + 128));
+			string name = new string(pcp->szName);
+			string key = new string(pcp->szMessageKey);
 			int blEnable;
 			if (pcp->blEnable == 0)
 			{
@@ -337,8 +334,8 @@ namespace PrivaNo.PaulBunyan
 		{
 			// Copies name, key, enable flag and mask out of another wrapper's native component;
 			// the source must already be initialized or this dereferences an unset pointer.
-			string name = new string((char*)pcp.m_pbComponent);
-			string key = new string((char*)((byte*)pcp.m_pbComponent + 128));
+			string name = new string(pcp.m_pbComponent->szName);
+			string key = new string(pcp.m_pbComponent->szMessageKey);
 			int blEnable;
 			if (pcp.m_pbComponent->blEnable == 0)
 			{
@@ -356,8 +353,8 @@ namespace PrivaNo.PaulBunyan
 		public unsafe PBComponent(
 			PBComponent pcp)
 		{
-			string name = new string((char*)pcp.m_pbComponent);
-			string key = new string((char*)((byte*)pcp.m_pbComponent + 128));
+			string name = new string(pcp.m_pbComponent->szName);
+			string key = new string(pcp.m_pbComponent->szMessageKey);
 			int blEnable;
 			if (pcp.m_pbComponent->blEnable == 0)
 			{
@@ -496,9 +493,9 @@ namespace PrivaNo.PaulBunyan
 		///<summary>Initialize from an existing PBContext</summary>
 		public unsafe PBContext(PBContext pcx, PBOption pbOption)
 		{
-			// Reads the context name from the start of the native struct as a null-terminated
+			// Reads the context name from the native struct's name buffer as a null-terminated
 			// UTF-16 string; a context has no message key, so there is no second string.
-			string name = new string((char*)pcx.m_pbContext);
+			string name = new string(pcx.m_pbContext->szName);
 			int blEnable;
 			if (pcx.m_pbContext->blEnable == 0)
 			{
@@ -515,7 +512,7 @@ namespace PrivaNo.PaulBunyan
 		///<summary>Initialize from an existing PBContext</summary>
 		public unsafe PBContext(PBContext pcx)
 		{
-			string name = new string((char*)pcx.m_pbContext);
+			string name = new string(pcx.m_pbContext->szName);
 			int blEnable;
 			if (pcx.m_pbContext->blEnable == 0)
 			{
